@@ -14,7 +14,6 @@ using System.Windows.Media.Imaging;
 
 using System.Globalization;
 using System.IO;
-using UsbCharge.ClassDef;
 using System.Reflection;
 
 using Microsoft.Win32;

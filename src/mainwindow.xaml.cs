@@ -14,7 +14,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
-using UsbCharge.ClassDef;
 using System.Windows.Interop;
 
 using Microsoft.Win32;
