@@ -167,7 +167,7 @@ namespace UsbCharge
             }
             catch (Exception exc)
             {
-                Log.LogWrite(_host.Log, LogType.FileOnly, MethodBase.GetCurrentMethod().Name, "An error occurred: " + exc.Message);
+                Log.LogWrite(_host.Log, TsDotNetLib.LogType.FileOnly, MethodBase.GetCurrentMethod().Name, "An error occurred: " + exc.Message);
             }
         }
         #endregion
@@ -295,7 +295,7 @@ namespace UsbCharge
             }
             catch(Exception exc)
             {
-                Log.LogWrite(_host.Log, LogType.FileOnly, MethodBase.GetCurrentMethod().Name, "An error occurred: " + exc.Message);
+                Log.LogWrite(_host.Log, TsDotNetLib.LogType.FileOnly, MethodBase.GetCurrentMethod().Name, "An error occurred: " + exc.Message);
             }           
         }
         private void combobox_USBCharge_SelectionChanged(object sender, SelectionChangedEventArgs e)
