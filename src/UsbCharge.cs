@@ -21,6 +21,7 @@ namespace UsbCharge
         protected const string QUICKACCESS_REG_PATH = @"SOFTWARE\OEM\Quick Access";
         protected const string USBCHARGE_REG_VALUE = "USBCharge";
         private const string REG_VALU_PLATFORM = "Platform";
+        private const int PIPE_CONNECT_TIMEOUT = 3000; // milliseconds
 
         private IQuickAccess _host;
         private int _pluginID;
@@ -126,7 +127,7 @@ namespace UsbCharge
                 _host.StartLoadingAnimation(_pluginID);
                 NamedPipeClientStream PipeClient = new NamedPipeClientStream(".", "treadstone_qa_service", PipeDirection.InOut);
 
-                PipeClient.Connect();
+                await PipeClient.ConnectAsync(PIPE_CONNECT_TIMEOUT);
 
                 long enable = (sender as ToggleSwitchButton).IsChecked ? 1 : 0;
                 UInt64 temperature = (UInt64)int.Parse(combobox_usbcharge.SelectedValue.ToString());
@@ -259,7 +260,7 @@ namespace UsbCharge
                 {
                     NamedPipeClientStream PipeClient = new NamedPipeClientStream(".", "treadstone_qa_service", PipeDirection.InOut);
 
-                    PipeClient.Connect();
+                    await PipeClient.ConnectAsync(PIPE_CONNECT_TIMEOUT);
                     int intput = 0;
 
                     intput = 4;
