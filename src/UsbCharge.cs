@@ -169,6 +169,9 @@ namespace UsbCharge
             catch (Exception exc)
             {
                 Log.LogWrite(_host.Log, TsDotNetLib.LogType.FileOnly, MethodBase.GetCurrentMethod().Name, "An error occurred: " + exc.Message);
+                _host.StopLoadingAnimation(_pluginID);
+                _host.SetErrInfo(_pluginID, _host.GetStringByKey("MUI_RadioControlError"));
+                _host.ShowErrInfoUI(_pluginID);
             }
         }
         #endregion
@@ -297,6 +300,9 @@ namespace UsbCharge
             catch(Exception exc)
             {
                 Log.LogWrite(_host.Log, TsDotNetLib.LogType.FileOnly, MethodBase.GetCurrentMethod().Name, "An error occurred: " + exc.Message);
+                _host.StopLoadingAnimation(_pluginID);
+                _host.SetErrInfo(_pluginID, _host.GetStringByKey("MUI_RadioControlError"));
+                _host.ShowErrInfoUI(_pluginID);
             }           
         }
         private void combobox_USBCharge_SelectionChanged(object sender, SelectionChangedEventArgs e)
