@@ -117,6 +117,7 @@ namespace UsbCharge
         #region Control radiobtn handle functino
         private async void radioBtn_RadioChanged(object sender, RoutedEventArgs e)
         {
+            NamedPipeClientStream PipeClient = null;
             try
             {
                 _host.HideErrInfoUI(_pluginID);
@@ -125,7 +126,7 @@ namespace UsbCharge
                 string action = ((ToggleSwitchButton)sender).IsChecked ? "On" : "Off";
                 _host.SendTrackEvent(action, "FunctionControl", "UsbCharge");
                 _host.StartLoadingAnimation(_pluginID);
-                NamedPipeClientStream PipeClient = new NamedPipeClientStream(".", "treadstone_qa_service", PipeDirection.InOut);
+                PipeClient = new NamedPipeClientStream(".", "treadstone_qa_service", PipeDirection.InOut);
 
                 await PipeClient.ConnectAsync(PIPE_CONNECT_TIMEOUT);
 
@@ -163,7 +164,6 @@ namespace UsbCharge
                     _host.SetErrInfo(_pluginID, _host.GetStringByKey("MUI_RadioControlError"));
                     _host.ShowErrInfoUI(_pluginID);
                 }
-                PipeClient.Close();
                 _host.StopLoadingAnimation(_pluginID);
             }
             catch (Exception exc)
@@ -172,6 +172,10 @@ namespace UsbCharge
                 _host.StopLoadingAnimation(_pluginID);
                 _host.SetErrInfo(_pluginID, _host.GetStringByKey("MUI_RadioControlError"));
                 _host.ShowErrInfoUI(_pluginID);
+            }
+            finally
+            {
+                PipeClient?.Close();
             }
         }
         #endregion
@@ -253,6 +257,7 @@ namespace UsbCharge
         }
         private async void InitialUIState()
         {
+            NamedPipeClientStream PipeClient = null;
             try
             {
                 _host.HideErrInfoUI(_pluginID);
@@ -261,7 +266,7 @@ namespace UsbCharge
                 if (Registry.CheckLM(QUICKACCESS_REG_PATH, REG_VALU_PLATFORM) != 1 &&
                     Registry.CheckLM(QUICKACCESS_REG_PATH, USBCHARGE_REG_VALUE) == 1)
                 {
-                    NamedPipeClientStream PipeClient = new NamedPipeClientStream(".", "treadstone_qa_service", PipeDirection.InOut);
+                    PipeClient = new NamedPipeClientStream(".", "treadstone_qa_service", PipeDirection.InOut);
 
                     await PipeClient.ConnectAsync(PIPE_CONNECT_TIMEOUT);
                     int intput = 0;
@@ -293,7 +298,6 @@ namespace UsbCharge
                         _host.SetErrInfo(_pluginID, _host.GetStringByKey("MUI_RadioControlError"));
                         _host.ShowErrInfoUI(_pluginID);
                     }
-                    PipeClient.Close();
                 }
                 _host.StopLoadingAnimation(_pluginID);
             }
@@ -304,6 +308,10 @@ namespace UsbCharge
                 _host.SetErrInfo(_pluginID, _host.GetStringByKey("MUI_RadioControlError"));
                 _host.ShowErrInfoUI(_pluginID);
             }           
+            finally
+            {
+                PipeClient?.Close();
+            }
         }
         private void combobox_USBCharge_SelectionChanged(object sender, SelectionChangedEventArgs e)
         {
