@@ -67,7 +67,7 @@ namespace UsbCharge
                 Console.WriteLine(e.ToString());
 #endif
                 string str = "Bios Fetch failed\n" + e.ToString();
-                H_Log.LogWrite(wmi_log, LogType.Info, "GetUsbCharge", str);
+                H_Log.LogWrite(wmi_log, LogType.Error, "GetUsbCharge", str);
             }
 
             return ret;
@@ -110,7 +110,7 @@ namespace UsbCharge
                 Console.WriteLine(e.ToString());
 #endif
                 string str = "Bios set failed\n" + e.ToString();
-                H_Log.LogWrite(wmi_log, LogType.Info, "SetUsbCharge", str);
+                H_Log.LogWrite(wmi_log, LogType.Error, "SetUsbCharge", str);
             }
             return ret;
         }
