@@ -91,11 +91,12 @@ namespace UsbCharge
             {
                 bool createdNew;
                 System.Threading.Mutex single = new Mutex(true, MutexName, out createdNew);
-                // createdNew is not checked here, so the guest window opens even when another copy
-                // holds the mutex.
+                // The guest window opens even when another copy holds the mutex; only a mutex
+                // this process created, and so owns, is released.
                 GuestWindow guest = new GuestWindow();
                 app.Run(guest);
-                single.ReleaseMutex();
+                if (createdNew)
+                    single.ReleaseMutex();
             }
             else
             {
