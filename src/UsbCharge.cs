@@ -131,33 +131,29 @@ namespace UsbCharge
                 await PipeClient.ConnectAsync(PIPE_CONNECT_TIMEOUT);
 
                 long enable = (sender as ToggleSwitchButton).IsChecked ? 1 : 0;
-                UInt64 temperature = (UInt64)int.Parse(combobox_usbcharge.SelectedValue.ToString());
+                UInt64 lowLimit = (UInt64)int.Parse(combobox_usbcharge.SelectedValue.ToString());
 
 
-                UInt64 intput = 0;
                 // STOP-Toggle 1:15
                 // DISABLE-Toggle 0:31
 
-                //<Cmd[7:0], Toggle[13:8], USSB-C temperature[18:16],Reserved[63:19]>.
+                //<Cmd[7:0], Toggle[13:8], Low limit[23:16],Reserved[63:24]>.
 
-                intput = 4UL
-                    |(UInt64)((enable==1? 0x0f:0x1f) << 8) |(temperature << 16);
+                UInt64 input = 4UL
+                    |(UInt64)((enable==1? 0x0f:0x1f) << 8) |(lowLimit << 16);
 
                 int response = await Task.Run(() =>
                 {
                     IPCMethods.SendCommandByNamedPipe(
                        PipeClient,
                        8,
-                       intput
+                       input
                    );
                     PipeClient.WaitForPipeDrain();
 
                     byte[] data = new byte[9];
                     PipeClient.Read(data, 0, data.Length);
-                    int statusValue = BitConverter.ToInt32(data, 5);
-
-
-                    return statusValue;
+                    return BitConverter.ToInt32(data, 5);
                 });
                 if (response << 24 >> 24 != 0)
                 {
@@ -269,27 +265,24 @@ namespace UsbCharge
                     PipeClient = new NamedPipeClientStream(".", "treadstone_qa_service", PipeDirection.InOut);
 
                     await PipeClient.ConnectAsync(PIPE_CONNECT_TIMEOUT);
-                    int intput = 0;
-
-                    intput = 4;
+                    int input = 4;
                     // Enable control and  get bios status 
                     long response = await Task.Run(() =>
                     {
-                        IPCMethods.SendCommandByNamedPipe(PipeClient, 9, intput);
+                        IPCMethods.SendCommandByNamedPipe(PipeClient, 9, input);
                         PipeClient.WaitForPipeDrain();
 
                         byte[] data = new byte[13];
                         PipeClient.Read(data, 0, data.Length);
-                        long value = BitConverter.ToInt64(data, 5);
-                        return value;
+                        return BitConverter.ToInt64(data, 5);
                     });
-                    int respValue = (int)(response >> 8 & 0xFF);
-                    int status = (int)(response >> 16 & 0xFF);
+                    int chargeStatus = (int)(response >> 8 & 0xFF);
+                    int lowLimit = (int)(response >> 16 & 0xFF);
                     if ((response & 0xFF) == 0x00)
                     {
-                        _radioBtn.IsChecked = (respValue == 15);
+                        _radioBtn.IsChecked = (chargeStatus == 15);
                         combobox_usbcharge.SelectionChanged -= combobox_USBCharge_SelectionChanged;
-                        combobox_usbcharge.SelectedValue = status;
+                        combobox_usbcharge.SelectedValue = lowLimit;
                         combobox_usbcharge.SelectionChanged += combobox_USBCharge_SelectionChanged;
                         
                     }
