@@ -312,10 +312,10 @@ namespace UsbCharge
 
             /* 8. get wmi status */
             int power;
-            int duration;
+            int lowLimit;
             // If the read fails, both radio buttons keep their XAML state and the slider keeps its
             // current value.
-            if (m_wmi.GetUsbCharge(out power, out duration))
+            if (m_wmi.GetUsbCharge(out power, out lowLimit))
             {
                 /* check enable/disable*/
                 SolidColorBrush sb = new SolidColorBrush();
@@ -339,9 +339,9 @@ namespace UsbCharge
                     radioButtonBoth.Foreground = sb;
 
                 }
-                // Integer division happens before the cast, so a stored 57 becomes position 5, and
+                // Integer division drops the remainder, so a stored 57 becomes position 5, and
                 // pressing OK without moving the slider then writes 50.
-                this.uC_Slider.UsbSlider.Value = (double)(duration / 10);
+                this.uC_Slider.UsbSlider.Value = lowLimit / 10;
             }
             // Matches the slider's enabled state to the final radio state, which also covers the
             // failed-read and unknown-code paths where no Checked handler ran.

@@ -5,7 +5,7 @@
  * it turns the slider back on. The fields log, m_wmi and m_curdpix are all filled by
  * Window_Loaded, so these handlers depend on it having run; until then m_curdpix is 0, no band
  * matches and the image handlers change nothing. OK turns the radio choice and slider position
- * into a power code and a duration, passes them to m_wmi.SetUsbCharge, and then closes the window.
+ * into a power code and a low limit, passes them to m_wmi.SetUsbCharge, and then closes the window.
  */
 using System;
 using System.Windows;
@@ -307,7 +307,7 @@ namespace UsbCharge
         private void btnOK_Click(object sender, RoutedEventArgs e)
         {
             int power = 0;
-            int duration;
+            int lowLimit;
             H_Log.LogWrite(log, LogType.Info, "btn_OK_Click", "Click OK Button");
             if ((bool)this.radioButtonAC.IsChecked)
             {
@@ -319,9 +319,9 @@ namespace UsbCharge
             }
             // Slider position times 10, for example position 5 gives 50; Window_Loaded divides by
             // 10 to reverse this.
-            duration = ((int)uC_Slider.UsbSlider.Value) * 10;
+            lowLimit = ((int)uC_Slider.UsbSlider.Value) * 10;
             // Only a successful write is logged; the window closes in either case.
-            if (m_wmi.SetUsbCharge(power, duration))
+            if (m_wmi.SetUsbCharge(power, lowLimit))
             {
                 H_Log.LogWrite(log, LogType.Info, "btn_OK_Click", "Set WMI USB Charge Func Succefully");
             }
