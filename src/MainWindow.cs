@@ -318,8 +318,8 @@ namespace UsbCharge
             if (m_wmi.GetUsbCharge(out power, out lowLimit))
             {
                 /* check enable/disable*/
-                SolidColorBrush sb = new SolidColorBrush();
-                sb.Color = Color.FromArgb(255, 70, 70, 70);
+                SolidColorBrush darkBrush = new SolidColorBrush();
+                darkBrush.Color = Color.FromArgb(255, 70, 70, 70);
 
                 // Reads back the codes written by btnOK_Click, 31 for AC only and 15 for both; any
                 // other code leaves the radio buttons unchanged but still moves the slider.
@@ -328,7 +328,7 @@ namespace UsbCharge
                 if (power == 31)    //Off
                 {
                     radioButtonAC.IsChecked = true;
-                    radioButtonAC.Foreground = sb;
+                    radioButtonAC.Foreground = darkBrush;
 
                     radioButtonBoth.IsChecked = false;
                 }
@@ -336,7 +336,7 @@ namespace UsbCharge
                 {
                     radioButtonAC.IsChecked = false;
                     radioButtonBoth.IsChecked = true;
-                    radioButtonBoth.Foreground = sb;
+                    radioButtonBoth.Foreground = darkBrush;
 
                 }
                 // Integer division drops the remainder, so a stored 57 becomes position 5, and

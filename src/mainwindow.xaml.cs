@@ -345,23 +345,23 @@ namespace UsbCharge
             H_Log.LogWrite(log, LogType.Info, "radioButtonAC_Checked", "Select charging on AC only");
 
             /* 1.  change text color */
-            SolidColorBrush sb = new SolidColorBrush();
-            SolidColorBrush sb2 = new SolidColorBrush();
-            sb.Color = Color.FromArgb(255, 160, 160, 160);
-            sb2.Color = Color.FromArgb(255, 70, 70, 70);
+            SolidColorBrush grayBrush = new SolidColorBrush();
+            SolidColorBrush darkBrush = new SolidColorBrush();
+            grayBrush.Color = Color.FromArgb(255, 160, 160, 160);
+            darkBrush.Color = Color.FromArgb(255, 70, 70, 70);
 
             /* 2. change slider status */
             try
             {
-                radioButtonAC.Foreground = sb2;
-                lb_StopChargeText.Foreground = sb;
+                radioButtonAC.Foreground = darkBrush;
+                lb_StopChargeText.Foreground = grayBrush;
 
                 /* slider */
                 uC_Slider.UsbSlider.IsEnabled = false;
 
                 // rect_ForeSlider is part of UC_Slider; any exception while restyling is caught
                 // and logged, so the radio choice itself still stands.
-                uC_Slider.rect_ForeSlider.Fill = sb;
+                uC_Slider.rect_ForeSlider.Fill = grayBrush;
             }
             catch (Exception x)
             {
@@ -383,21 +383,21 @@ namespace UsbCharge
             H_Log.LogWrite(log, LogType.Info, "radioButtonAC_Unchecked", "Select charging on AC and DC");
 
             /* 1. change text color */
-            SolidColorBrush sb = new SolidColorBrush();
-            SolidColorBrush sb2 = new SolidColorBrush();
-            sb.Color = Color.FromArgb(255, 70, 70, 70);
-            sb2.Color = Color.FromArgb(255, 126, 169, 31);
+            SolidColorBrush darkBrush = new SolidColorBrush();
+            SolidColorBrush greenBrush = new SolidColorBrush();
+            darkBrush.Color = Color.FromArgb(255, 70, 70, 70);
+            greenBrush.Color = Color.FromArgb(255, 126, 169, 31);
 
             /* 2. change slider status */
             try
             {
-                lb_StopChargeText.Foreground = sb;
-                radioButtonBoth.Foreground = sb;
+                lb_StopChargeText.Foreground = darkBrush;
+                radioButtonBoth.Foreground = darkBrush;
 
                 /* slider */
                 uC_Slider.UsbSlider.IsEnabled = true;
 
-                uC_Slider.rect_ForeSlider.Fill = sb2;
+                uC_Slider.rect_ForeSlider.Fill = greenBrush;
             }
             catch (Exception x)
             {
