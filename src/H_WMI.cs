@@ -45,9 +45,9 @@ namespace UsbCharge
                     ManagementBaseObject GetFunctioninputParameters = mo.GetMethodParameters("GetFunction");
                     GetFunctioninputParameters["uiInput"] = 4;
 
-                    ManagementBaseObject results2 = mo.InvokeMethod("GetFunction", GetFunctioninputParameters, null);
+                    ManagementBaseObject results = mo.InvokeMethod("GetFunction", GetFunctioninputParameters, null);
 
-                    ulong returnCode = Convert.ToUInt64(results2.Properties["uiOutput"].Value);
+                    ulong returnCode = Convert.ToUInt64(results.Properties["uiOutput"].Value);
 
                     if ((returnCode & 0xFF) == 0)
                     {
@@ -95,9 +95,9 @@ namespace UsbCharge
                 {
                     ManagementBaseObject SetFunctioninputParameters = mo.GetMethodParameters("SetFunction");
                     SetFunctioninputParameters["uiInput"] = (ulong)(4 | chargeStatus << 8 | lowLimit << 16);
-                    ManagementBaseObject results2 = mo.InvokeMethod("SetFunction", SetFunctioninputParameters, null);
+                    ManagementBaseObject results = mo.InvokeMethod("SetFunction", SetFunctioninputParameters, null);
 
-                    uint returnCode = Convert.ToUInt32(results2.Properties["uiOutput"].Value);
+                    uint returnCode = Convert.ToUInt32(results.Properties["uiOutput"].Value);
 
                     if (((returnCode & 0xFF) == 0) && ((returnCode & 0xFF00) == 0))
                         ret = true;
